@@ -13,7 +13,7 @@ namespace System.Management
     public class ManagementObject
     {
         private string path;
-        private Dictionary<string, object> properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, object> properties = new Dictionary<string, object>();
 
         public ManagementObject(string path)
         {

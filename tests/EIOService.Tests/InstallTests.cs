@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.Diagnostics;
@@ -29,7 +30,7 @@ namespace EIOWindowsService.Tests
 
             Installer installer = (Installer)typeof(EIOService).Assembly.GetTypes()
                 .Where(t => t.GetCustomAttributes(typeof(RunInstallerAttribute), false).Cast<RunInstallerAttribute>().Any(a => a.RunInstaller))
-                .Select(System.Activator.CreateInstance).Single();
+                .Select(Activator.CreateInstance).Single();
             Assert.Equal(ServiceAccount.LocalSystem, installer.Installers.OfType<ServiceProcessInstaller>().Single().Account);
             Assert.Equal(ServiceStartMode.Automatic, installer.Installers.OfType<ServiceInstaller>().Single().StartType);
         }
