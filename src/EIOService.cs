@@ -105,8 +105,9 @@ namespace EIOWindowsService
         /// On error output, write to the service log
         /// </summary>
         private void process_ErrorDataReceived(object sender, DataReceivedEventArgs e) {
-            // Runs on a thread-pool thread once per line; e.Data is null when the stream closes.
-            serviceException.Log(null, ExceptionType.Info , "process_ErrorDataReceived" + e.Data);	
+            // Runs on a thread-pool thread once per line, beside the service thread's own logging,
+            // so it logs through a ServiceException of its own; e.Data is null when the stream closes.
+            new ServiceException().Log(null, ExceptionType.Info , "process_ErrorDataReceived" + e.Data);	
         }
 
         /// <summary>
@@ -118,13 +119,15 @@ namespace EIOWindowsService
                 serviceException.Log(null, ExceptionType.Verbose, "GetEIOInstallLocation.Enter");
                 // A missing key makes OpenSubKey return null, so a later line throws; the caller
                 // logs it.
-                RegistryKey rKeyLM = Registry.LocalMachine.OpenSubKey("SOFTWARE");
-                RegistryKey rKeyVELMEREN = rKeyLM.OpenSubKey("VELMEREN");
-                RegistryKey rKeyEIO = rKeyVELMEREN.OpenSubKey("EnhanceIO");
-                // A missing value makes GetValue return null, and ToString then throws.
-                string EIOPath = rKeyEIO.GetValue("InstallPath").ToString();
-                serviceException.Log(null, ExceptionType.Info, "GetEIOInstallLocation: EIOPath - " + EIOPath);
-                return EIOPath;
+                using (RegistryKey rKeyLM = Registry.LocalMachine.OpenSubKey("SOFTWARE"))
+                using (RegistryKey rKeyVELMEREN = rKeyLM.OpenSubKey("VELMEREN"))
+                using (RegistryKey rKeyEIO = rKeyVELMEREN.OpenSubKey("EnhanceIO"))
+                {
+                    // A missing value makes GetValue return null, and ToString then throws.
+                    string EIOPath = rKeyEIO.GetValue("InstallPath").ToString();
+                    serviceException.Log(null, ExceptionType.Info, "GetEIOInstallLocation: EIOPath - " + EIOPath);
+                    return EIOPath;
+                }
             }
             finally {
                 serviceException.Log(null, ExceptionType.Verbose, "GetEIOInstallLocation.Exit:");

@@ -79,9 +79,11 @@ namespace EIOWindowsService
 
             try
             {
-                ManagementObject mo = new ManagementObject("win32_process.handle='" + processId + "'");
-                mo.Get();
-                pId = Convert.ToInt32(mo["ParentProcessId"]);
+                using (ManagementObject mo = new ManagementObject("win32_process.handle='" + processId + "'"))
+                {
+                    mo.Get();
+                    pId = Convert.ToInt32(mo["ParentProcessId"]);
+                }
             }
             catch (Exception ex)
             {

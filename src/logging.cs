@@ -7,6 +7,7 @@ using System.Xml.XPath;
 using System.IO;
 using System.Xml.Schema;
 using System.Resources;
+using System.Runtime.CompilerServices;
 
 namespace EIOWindowsService
 {
@@ -20,6 +21,7 @@ namespace EIOWindowsService
         /// Returns false rather than throwing if any step fails; an eioLogType outside the two enum
         /// values writes nothing and still returns true.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool WriteLog(ServiceException objException, EIOLogType eioLogType)
         {
             try
@@ -31,12 +33,18 @@ namespace EIOWindowsService
                     // log registration, so a failure here lands in the catch and returns false.
                     if (!EventLog.SourceExists(EventSourceName))
                     {
-                        EventLog.CreateEventSource(objException.OriginalException.Message, EventSourceName);
+                        EventLog.CreateEventSource(EventSourceName, "Application");
                     }
 
-                    EventLog MyLog = new EventLog();
-                    MyLog.Source = EventSourceName;
-                    MyLog.WriteEntry(objException.OriginalException.Message, EventLogEntryType.Error);
+                    using (EventLog MyLog = new EventLog())
+                    {
+                        MyLog.Source = EventSourceName;
+                        // An entry without an exception writes its custom message.
+                        string message = objException.OriginalException != null ? objException.OriginalException.Message : objException.CustomMessage;
+                        EventLogEntryType entryType = objException.ExceptionType == ExceptionType.Error ? EventLogEntryType.Error
+                            : objException.ExceptionType == ExceptionType.Warning ? EventLogEntryType.Warning : EventLogEntryType.Information;
+                        MyLog.WriteEntry(message, entryType);
+                    }
                 }
                 else if (eioLogType == EIOLogType.LogFile)
                 {
@@ -175,12 +183,14 @@ namespace EIOWindowsService
         {
             try
             {
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE");
-                RegistryKey velmerenKey = regKey.OpenSubKey("VELMEREN");
-                RegistryKey eioKey = velmerenKey.OpenSubKey("EnhanceIO");
-                String path = eioKey.GetValue("DataPath").ToString();
-                path = path + "\\logs\\" + logFileName;
-                return path;
+                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE"))
+                using (RegistryKey velmerenKey = regKey.OpenSubKey("VELMEREN"))
+                using (RegistryKey eioKey = velmerenKey.OpenSubKey("EnhanceIO"))
+                {
+                    String path = eioKey.GetValue("DataPath").ToString();
+                    path = path + "\\logs\\" + logFileName;
+                    return path;
+                }
             }
             catch (Exception)
             {
@@ -196,7 +206,7 @@ namespace EIOWindowsService
         public static string strLogFilePath = string.Empty;
 
         /// <summary>
-        /// Shared across all callers with no lock, so concurrent writers share one field.
+        /// Shared across all callers; WriteLog is synchronized, so one writer uses it at a time.
         /// </summary>
         private static System.IO.StreamWriter sw = null;
     } // logging

@@ -10,7 +10,7 @@ namespace System.Management
     /// <summary>
     /// One Win32_Process instance, named by its handle (the process id).
     /// </summary>
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         private string path;
         private Dictionary<string, object> properties = new Dictionary<string, object>();
@@ -36,6 +36,13 @@ namespace System.Management
         public object this[string propertyName]
         {
             get { return properties[propertyName]; }
+        }
+
+        /// <summary>
+        /// Holds nothing to release: Get() reads a file and closes it.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace EIOWindowsService.Tests
@@ -34,15 +36,20 @@ namespace EIOWindowsService.Tests
         }
 
         [Fact]
-        public void WriteLogWritesToEventLog()
+        public void WriteLogWritesToEventLogUnderServiceSource()
         {
-            string eventLogPath = TestEnvironment.EventLogPath;
-            ServiceException serviceException = new ServiceException();
-            serviceException.OriginalException = new Exception("event log entry");
+            ServiceException error = new ServiceException();
+            error.ExceptionType = ExceptionType.Error;
+            error.OriginalException = new Exception("event log entry");
+            ServiceException info = new ServiceException();
+            info.CustomMessage = "info entry";
 
-            Assert.True(logging.WriteLog(serviceException, EIOLogType.EventViewer));
-            Assert.Contains(Directory.GetFiles(eventLogPath, "*", SearchOption.AllDirectories),
-                file => File.ReadAllText(file).Contains("event log entry"));
+            Assert.True(logging.WriteLog(error, EIOLogType.EventViewer));
+            Assert.True(logging.WriteLog(info, EIOLogType.EventViewer));
+            Assert.Equal("Application", EventLog.LogNameFromSourceName("EIOService", "."));
+            EventLogEntry[] entries = new EventLog("Application").Entries.Cast<EventLogEntry>().ToArray();
+            Assert.Contains(entries, e => e.Source == "EIOService" && e.Message == "event log entry" && e.EntryType == EventLogEntryType.Error);
+            Assert.Contains(entries, e => e.Source == "EIOService" && e.Message == "info entry" && e.EntryType == EventLogEntryType.Information);
         }
     }
 }
