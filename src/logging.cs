@@ -120,7 +120,7 @@ namespace EIOWindowsService
             string errSrc;
             string errResource;
             string errDesc;
-            string errTrace_Renamed;
+            string errTrace;
             string strTimeStamp;
             string stackData;
             string errCustMsg;
@@ -131,7 +131,7 @@ namespace EIOWindowsService
             errSrc = "";
             errResource = "";
             errDesc = "";
-            errTrace_Renamed = "";
+            errTrace = "";
             stackData = "";
             errCustMsg = "";
 
@@ -150,14 +150,14 @@ namespace EIOWindowsService
                     string hostname = Dns.GetHostName();
                     errFile = hostname.ToString(); ;    // retrieve server name
                     errDesc = objException.OriginalException.Message.ToString().Trim();
-                    errTrace_Renamed = objException.OriginalException.StackTrace.ToString().Trim();
+                    errTrace = objException.OriginalException.StackTrace.ToString().Trim();
                     stackData = strTimeStamp + ";" + errFile + ";" + errResource + ";" + errSrc ;
                 }
                 // Opens in append mode, so every call adds to the end of the file.
                 sw = new StreamWriter(strPathName, true);
                 if (objException.ExceptionType == ExceptionType.Error || objException.ExceptionType == ExceptionType.Warning)
                 {
-                    sw.WriteLine("ERROR: " + stackData + ";" + errDesc + ";" + errTrace_Renamed);
+                    sw.WriteLine("ERROR: " + stackData + ";" + errDesc + ";" + errTrace);
                 }
                 else if (objException.ExceptionType == ExceptionType.Info || (objException.ExceptionType == ExceptionType.Verbose))
                 {
