@@ -140,17 +140,16 @@ namespace EIOWindowsService
                 strTimeStamp = System.DateTime.Now.ToString();
                 // CustomMessage must not be null; a null here jumps to the catch and nothing is
                 // written.
-                errCustMsg = objException.CustomMessage.ToString().Trim();
+                errCustMsg = objException.CustomMessage.Trim();
                 // With no original exception the ERROR fields stay empty, so an Error logged
                 // without an exception gives "ERROR: ;;".
                 if (objException.OriginalException != null)
                 {
-                    errSrc = objException.OriginalException.Source.ToString().Trim();
-                    errResource = objException.OriginalException.TargetSite.Name.ToString();
-                    string hostname = Dns.GetHostName();
-                    errFile = hostname.ToString(); ;    // retrieve server name
-                    errDesc = objException.OriginalException.Message.ToString().Trim();
-                    errTrace = objException.OriginalException.StackTrace.ToString().Trim();
+                    errSrc = objException.OriginalException.Source.Trim();
+                    errResource = objException.OriginalException.TargetSite.Name;
+                    errFile = Dns.GetHostName();    // retrieve server name
+                    errDesc = objException.OriginalException.Message.Trim();
+                    errTrace = objException.OriginalException.StackTrace.Trim();
                     stackData = strTimeStamp + ";" + errFile + ";" + errResource + ";" + errSrc ;
                 }
                 // Opens in append mode, so every call adds to the end of the file.
