@@ -65,7 +65,6 @@ namespace EIOWindowsService
         /// </summary>
         private static bool WriteToLogFile(ServiceException objException)
         {
-            string strFileName = string.Empty;
             if (strLogFilePath.Equals(string.Empty))
             {
                 strLogFilePath = GetLogFilePath ();
@@ -77,11 +76,7 @@ namespace EIOWindowsService
                 FileStream fs = new FileStream(strLogFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 fs.Close();
             }
-            strFileName = strLogFilePath;
-            bool blnError = true;
-            if (!WriteErrorLog(strFileName, objException))
-                blnError = false;
-            return blnError;
+            return WriteErrorLog(strLogFilePath, objException);
         }
 
         /// <summary>
